@@ -1,0 +1,6 @@
+namespace Microsoft.Office.Core
+{
+	class oXL
+	{
+	}
+}
