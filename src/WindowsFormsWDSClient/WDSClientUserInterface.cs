@@ -1572,41 +1572,15 @@ namespace WindowsFormsWDSClient
 			Excel.Worksheet worksheet = null;
 			try
 			{
-				// The COM class is created from its CLSID and cast to Excel.Application. Without
-				// Excel this throws, and the outer catch reports it.
-				app = (Excel.Application)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046")));
+				// A new Excel instance is started. Without Excel this throws, and the outer catch
+				// reports it.
+				app = new Excel.Application();
 				wrkBook = app.Workbooks.Add();
 				// Screen updating stays off during the fill and is switched back on at the end.
 				app.ScreenUpdating = false;
-				if (wrkBook == null)
+				if (!checkWorkbook(app, wrkBook))
 				{
-					MessageBox.Show("Error: To get Excel workbook. Please enable Excel-Macro.", "WDS-Client Info.", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 					return;
-				}
-				try
-				{
-					// Reading VBProject throws when Excel denies programmatic access to the VBA
-					// project. The export stops before anything is written, because the button
-					// macro could not be added.
-					_ = wrkBook.VBProject;
-				}
-				catch
-				{
-					MessageBox.Show("Excel-Macros have been disabled. Please enable and export again.");
-					return;
-				}
-				if (s_predefinedmacro == 1)
-				{
-					foreach (Excel.AddIn addIn in app.AddIns)
-					{
-						if (addIn.Name.Equals("wds_macro.xlam", StringComparison.CurrentCultureIgnoreCase))
-						{
-							// Setting Installed to false and then to true reloads the predefined
-							// macro add-in in this Excel instance.
-							addIn.Installed = false;
-							addIn.Installed = true;
-						}
-					}
 				}
 				worksheet = (Excel.Worksheet)wrkBook.ActiveSheet;
 				_ = app.ActiveCell;
@@ -1758,87 +1732,7 @@ namespace WindowsFormsWDSClient
 						Excel.Range buttonCell = ((Excel._Worksheet)worksheet).Range["A1:A1", missing];
 						((Excel._Worksheet)worksheet).Columns[1, missing].ColumnWidth = 14;
 						((Excel._Worksheet)worksheet).Rows[1, missing].RowHeight = 32;
-						Excel.Buttons buttons = ((Excel._Worksheet)worksheet).Buttons(missing);
-						double left = (double)buttonCell.Left;
-						double top = (double)buttonCell.Top;
-						double width = (double)buttonCell.Width;
-						Excel.Button button = buttons.Add(left, top, width, (double)buttonCell.Height);
-						app.WindowState = Excel.XlWindowState.xlMaximized;
-						app.DisplayFullScreen = false;
-						app.Visible = true;
-						// The random number makes the generated macro name unique per export.
-						// buttonMacro builds its Sub name from the same number, so OnAction and
-						// the Sub name must stay in step.
-						int num13 = new Random().Next(0, 100000);
-						button.AutoScaleFont = true;
-						button.HorizontalAlignment = true;
-						button.VerticalAlignment = true;
-						if (s_predefinedmacro == 1)
-						{
-							button.Name = "WDSClientInExcel_" + num13;
-						}
-						else
-						{
-							button.Name = "WDSClientInExcel";
-						}
-						button.Text = "BRAROLIX \nDaten-System";
-						button.Font.Bold = true;
-						button.Font.Color = Color.White;
-						button.Font.Size = 10;
-						button.PrintObject = true;
-						RegistryKey registryKey = Registry.ClassesRoot.OpenSubKey("Excel.Application\\CurVer");
-						if (registryKey != null)
-						{
-							string text5 = "";
-							try
-							{
-								text5 = (string)registryKey.GetValue("");
-							}
-							catch
-							{
-								text5 = "";
-							}
-							if (text5.IndexOf("Excel.Application.") != -1)
-							{
-								// The last two characters are taken as the version number.
-								// "Excel.Application.16" gives 16 and a dark red caption; 12, or a
-								// value that does not parse, keeps the caption white.
-								string text6 = text5.Substring(text5.Length - 2);
-								int num14 = 0;
-								try
-								{
-									num14 = int.Parse(text6);
-								}
-								catch
-								{
-									num14 = 0;
-								}
-								if (num14 > 12)
-								{
-									button.Font.Color = Color.DarkRed;
-								}
-							}
-						}
-						if (s_predefinedmacro == 1)
-						{
-							button.OnAction = "WDSClientInExcel_Click";
-						}
-						else
-						{
-							button.OnAction = "WDSClientInExcel_Click_" + num13;
-						}
-						// More than 1000 labels are cut down to the first one before they are
-						// written into the macro.
-						if (list2.Count > 1000)
-						{
-							list2.RemoveRange(1, list2.Count - 1);
-						}
-						// In predefined mode the button calls the macro of the installed add-in,
-						// so no module is written into the workbook.
-						if (s_predefinedmacro == 0)
-						{
-							buttonMacro(button.Name, list2, p_periodFromStr, p_periodToStr, num, num2, num13, "pivot", s_odbc_name, app, wrkBook, worksheet);
-						}
+						addButtonWithMacro(buttonCell, list2, p_periodFromStr, p_periodToStr, num, num2, "pivot", s_odbc_name, app, wrkBook, worksheet);
 					}
 				}
 				app.ScreenUpdating = true;
@@ -1853,19 +1747,232 @@ namespace WindowsFormsWDSClient
 			}
 			finally
 			{
-				// Only the workbook and application references are released explicitly. The forced
-				// collection lets the remaining COM wrappers go.
-				if (wrkBook != null)
-				{
-					Marshal.ReleaseComObject(wrkBook);
-				}
-				if (app != null)
-				{
-					Marshal.ReleaseComObject(app);
-				}
-				GC.Collect();
-				GC.WaitForPendingFinalizers();
+				releaseExcel(app, wrkBook);
 			}
+		}
+
+		/// <summary>
+		/// Writes the data or meta table into Excel with the refresh button in the start cell, the
+		/// table from the row below it and the three footer rows (blank, extraction note, blank)
+		/// under the table, all in the button's column. The start cell is A1 of a new workbook or
+		/// a new sheet, or the active cell.
+		/// </summary>
+		public void writeToExcel(List<List<string>> p_dispList, string p_dataType, string p_exportType, string p_odbc_name, object sender, EventArgs e)
+		{
+			Excel.Application app = null;
+			Excel.Workbook wrkBook = null;
+			Excel.Worksheet worksheet = null;
+			try
+			{
+				try
+				{
+					app = (Excel.Application)Marshal.GetActiveObject("Excel.Application");
+				}
+				catch
+				{
+					// No Excel is running: a new instance is started, as for the pivot export.
+					app = new Excel.Application();
+				}
+				app.ScreenUpdating = false;
+				wrkBook = (p_exportType.Equals("Write to new workbook") || app.ActiveWorkbook == null) ? app.Workbooks.Add() : app.ActiveWorkbook;
+				if (!checkWorkbook(app, wrkBook))
+				{
+					return;
+				}
+				worksheet = p_exportType.Equals("Write to new sheet") ? (Excel.Worksheet)wrkBook.Worksheets.Add() : (Excel.Worksheet)wrkBook.ActiveSheet;
+				int p_button_rownum = 1;
+				int p_button_columnnum = 1;
+				if (p_exportType.Equals("Write to current cursor-position"))
+				{
+					Excel.Range activeCell = app.ActiveCell;
+					p_button_rownum = activeCell.Row;
+					p_button_columnnum = activeCell.Column;
+				}
+				int rowCount = p_dispList.Count - 3;
+				int columnCount = p_dispList.Take(rowCount).Max((List<string> x) => x.Count);
+				object[,] array = new object[rowCount, columnCount];
+				for (int i = 0; i < rowCount; i++)
+				{
+					for (int j = 0; j < p_dispList[i].Count; j++)
+					{
+						array[i, j] = p_dispList[i][j];
+					}
+				}
+				object[,] values = new object[3, 1];
+				for (int k = 0; k < 3; k++)
+				{
+					values[k, 0] = p_dispList[rowCount + k].FirstOrDefault();
+				}
+				((Excel.Range)((Excel._Worksheet)worksheet).Cells[p_button_rownum + 1, p_button_columnnum]).Resize[rowCount, columnCount].Value = array;
+				((Excel.Range)((Excel._Worksheet)worksheet).Cells[p_button_rownum + 1 + rowCount, p_button_columnnum]).Resize[3, 1].Value = values;
+				string p_periodFromStr = "";
+				string p_periodToStr = "";
+				if (p_dataType.Equals("data") && rowCount > 1)
+				{
+					p_periodFromStr = p_dispList[1][0];
+					p_periodToStr = p_dispList[rowCount - 1][0];
+				}
+				Excel.Range buttonCell = ((Excel._Worksheet)worksheet).Cells[p_button_rownum, p_button_columnnum];
+				addButtonWithMacro(buttonCell, p_dispList[0].Skip(1).ToList(), p_periodFromStr, p_periodToStr, p_button_rownum, p_button_columnnum, p_dataType, p_odbc_name, app, wrkBook, worksheet);
+				app.ScreenUpdating = true;
+				app.Visible = true;
+				app.UserControl = true;
+			}
+			catch (Exception ex)
+			{
+				MessageBox.Show("Error: " + ex.Message + " Line: " + ex.Source, "WDS-Client Info.", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+			}
+			finally
+			{
+				releaseExcel(app, wrkBook);
+			}
+		}
+
+		/// <summary>
+		/// Returns false, after telling the user, when there is no workbook or Excel refuses access
+		/// to its VBA project. In predefined mode the macro add-in is reloaded.
+		/// </summary>
+		private bool checkWorkbook(Excel.Application app, Excel.Workbook wrkBook)
+		{
+			if (wrkBook == null)
+			{
+				MessageBox.Show("Error: To get Excel workbook. Please enable Excel-Macro.", "WDS-Client Info.", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+				return false;
+			}
+			try
+			{
+				// Reading VBProject throws when Excel denies programmatic access to the VBA
+				// project. The export stops before anything is written, because the button
+				// macro could not be added.
+				_ = wrkBook.VBProject;
+			}
+			catch
+			{
+				MessageBox.Show("Excel-Macros have been disabled. Please enable and export again.");
+				return false;
+			}
+			if (s_predefinedmacro == 1)
+			{
+				foreach (Excel.AddIn addIn in app.AddIns)
+				{
+					if (addIn.Name.Equals("wds_macro.xlam", StringComparison.CurrentCultureIgnoreCase))
+					{
+						// Setting Installed to false and then to true reloads the predefined
+						// macro add-in in this Excel instance.
+						addIn.Installed = false;
+						addIn.Installed = true;
+					}
+				}
+			}
+			return true;
+		}
+
+		/// <summary>
+		/// Puts the refresh button on buttonCell and, unless the predefined macro is used, the
+		/// module whose Sub it runs.
+		/// </summary>
+		private void addButtonWithMacro(Excel.Range buttonCell, List<string> list2, string p_periodFromStr, string p_periodToStr, int num, int num2, string p_exportType, string p_odbc_name, Excel.Application app, Excel.Workbook wrkBook, Excel.Worksheet worksheet)
+		{
+			object missing = System.Reflection.Missing.Value;
+			Excel.Buttons buttons = ((Excel._Worksheet)worksheet).Buttons(missing);
+			double left = (double)buttonCell.Left;
+			double top = (double)buttonCell.Top;
+			double width = (double)buttonCell.Width;
+			Excel.Button button = buttons.Add(left, top, width, (double)buttonCell.Height);
+			app.WindowState = Excel.XlWindowState.xlMaximized;
+			app.DisplayFullScreen = false;
+			app.Visible = true;
+			// The random number makes the generated macro name unique per export.
+			// buttonMacro builds its Sub name from the same number, so OnAction and
+			// the Sub name must stay in step.
+			int num13 = new Random().Next(0, 100000);
+			button.AutoScaleFont = true;
+			button.HorizontalAlignment = true;
+			button.VerticalAlignment = true;
+			if (s_predefinedmacro == 1)
+			{
+				button.Name = "WDSClientInExcel_" + num13;
+			}
+			else
+			{
+				button.Name = "WDSClientInExcel";
+			}
+			button.Text = "BRAROLIX \nDaten-System";
+			button.Font.Bold = true;
+			button.Font.Color = Color.White;
+			button.Font.Size = 10;
+			button.PrintObject = true;
+			RegistryKey registryKey = Registry.ClassesRoot.OpenSubKey("Excel.Application\\CurVer");
+			if (registryKey != null)
+			{
+				string text5 = "";
+				try
+				{
+					text5 = (string)registryKey.GetValue("");
+				}
+				catch
+				{
+					text5 = "";
+				}
+				if (text5.IndexOf("Excel.Application.") != -1)
+				{
+					// The last two characters are taken as the version number.
+					// "Excel.Application.16" gives 16 and a dark red caption; 12, or a
+					// value that does not parse, keeps the caption white.
+					string text6 = text5.Substring(text5.Length - 2);
+					int num14 = 0;
+					try
+					{
+						num14 = int.Parse(text6);
+					}
+					catch
+					{
+						num14 = 0;
+					}
+					if (num14 > 12)
+					{
+						button.Font.Color = Color.DarkRed;
+					}
+				}
+			}
+			if (s_predefinedmacro == 1)
+			{
+				button.OnAction = "WDSClientInExcel_Click";
+			}
+			else
+			{
+				button.OnAction = "WDSClientInExcel_Click_" + num13;
+			}
+			// More than 1000 labels are cut down to the first one before they are
+			// written into the macro.
+			if (list2.Count > 1000)
+			{
+				list2.RemoveRange(1, list2.Count - 1);
+			}
+			// In predefined mode the button calls the macro of the installed add-in,
+			// so no module is written into the workbook.
+			if (s_predefinedmacro == 0)
+			{
+				buttonMacro(button.Name, list2, p_periodFromStr, p_periodToStr, num, num2, num13, p_exportType, p_odbc_name, app, wrkBook, worksheet);
+			}
+		}
+
+		/// <summary>
+		/// Only the workbook and application references are released explicitly, and only when
+		/// they are COM objects. The forced collection lets the remaining COM wrappers go.
+		/// </summary>
+		private static void releaseExcel(Excel.Application app, Excel.Workbook wrkBook)
+		{
+			if (wrkBook != null && Marshal.IsComObject(wrkBook))
+			{
+				Marshal.ReleaseComObject(wrkBook);
+			}
+			if (app != null && Marshal.IsComObject(app))
+			{
+				Marshal.ReleaseComObject(app);
+			}
+			GC.Collect();
+			GC.WaitForPendingFinalizers();
 		}
 
 		/// <summary>
@@ -3419,7 +3526,10 @@ namespace WindowsFormsWDSClient
 		{
 			sort_in_progress = true;
 			_hScrollValue = GetScrollPos(listView_label.Handle, 0);
-			listView_label.TopItem = listView_label.Items[e.Column];
+			if (listView_label.Items.Count != 0)
+			{
+				listView_label.TopItem = listView_label.Items[0];
+			}
 			string text = listView_label.Columns[e.Column].Text;
 			// A new column starts ascending; clicking the same column again toggles the direction.
 			if (e.Column != sortColumn)
