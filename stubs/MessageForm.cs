@@ -11,6 +11,8 @@ namespace Cliver
 	{
 		private readonly Color[] colors;
 
+		private Button defaultButton;
+
 		public MessageForm(string caption, string message, Color[] colors, string[] answers, int defaultAnswer, Form owner, Image icon)
 		{
 			this.colors = colors;
@@ -36,12 +38,17 @@ namespace Cliver
 				buttons.Controls.Add(button);
 				if (i == defaultAnswer)
 				{
-					AcceptButton = button;
-					ActiveControl = button;
+					AcceptButton = defaultButton = button;
 				}
 			}
 			content.Controls.Add(buttons);
 			Controls.Add(content);
+		}
+
+		protected override void OnShown(System.EventArgs e)
+		{
+			base.OnShown(e);
+			defaultButton?.Focus();
 		}
 
 		protected override void OnPaintBackground(PaintEventArgs e)

@@ -92,14 +92,14 @@ LANGUAGE sql STABLE AS $$
 $$;
 
 -- The children of a node: id -1 first when series hang at the node itself, datasets last.
-CREATE FUNCTION mb_nextlevel_zmq(VARIADIC path int[]) RETURNS TABLE (id int, name text, info text)
+CREATE FUNCTION mb_nextlevel_zmq(VARIADIC p_path int[]) RETURNS TABLE (id int, name text, info text)
 LANGUAGE sql STABLE AS $$
   SELECT c.id, c.name, c.info FROM (
     SELECT -1 AS id, 'Time series' AS name, '' AS info
-    WHERE EXISTS (SELECT 1 FROM series s WHERE s.node_path = path)
+    WHERE EXISTS (SELECT 1 FROM series s WHERE s.node_path = p_path)
     UNION ALL
     SELECT n.path[array_length(n.path, 1)], n.name, n.info FROM node n
-    WHERE array_length(n.path, 1) = array_length(path, 1) + 1 AND n.path[1:array_length(path, 1)] = path
+    WHERE array_length(n.path, 1) = array_length(p_path, 1) + 1 AND n.path[1:array_length(p_path, 1)] = p_path
   ) c ORDER BY c.id = -1 DESC, c.id < 0, abs(c.id)
 $$;
 

@@ -235,7 +235,7 @@ namespace Microsoft.Office.Interop.Excel
 			foreach (Button button in buttons.List)
 			{
 				text.Append("Button ").Append(button.Name).Append(" in ").Append(button.TopLeftCell).Append(": caption \"")
-					.Append(button.Text).Append("\", OnAction ").Append(button.OnAction).Append('\n');
+					.Append(button.Text?.Replace("\n", "\\n")).Append("\", OnAction ").Append(button.OnAction).Append('\n');
 			}
 		}
 	}
