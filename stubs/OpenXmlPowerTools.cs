@@ -8,9 +8,9 @@ using OfficeOpenXml.Style;
 
 namespace OpenXmlPowerTools
 {
-	public enum CellDataType { Boolean, Date, Number, String }
+	public enum CellDataType { String }
 
-	public enum HorizontalCellAlignment { Left, Center, Right }
+	public enum HorizontalCellAlignment { Right }
 
 	public class WorkbookDfn
 	{

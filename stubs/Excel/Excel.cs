@@ -15,9 +15,9 @@ using Microsoft.Vbe.Interop;
 
 namespace Microsoft.Office.Interop.Excel
 {
-	public enum XlHAlign { xlHAlignGeneral, xlHAlignLeft, xlHAlignCenter, xlHAlignRight }
+	public enum XlHAlign { xlHAlignRight }
 
-	public enum XlWindowState { xlNormal, xlMinimized, xlMaximized }
+	public enum XlWindowState { xlMaximized }
 
 	public class Application
 	{
@@ -78,8 +78,6 @@ namespace Microsoft.Office.Interop.Excel
 
 		internal Workbooks(Application app) { this.app = app; }
 
-		public int Count => list.Count;
-
 		public Workbook Add()
 		{
 			Workbook workbook = new Workbook(app, app.NextWorkbookName());
@@ -127,8 +125,6 @@ namespace Microsoft.Office.Interop.Excel
 		private readonly List<Worksheet> list = new List<Worksheet>();
 
 		internal Sheets(Workbook workbook) { this.workbook = workbook; }
-
-		public int Count => list.Count;
 
 		public Worksheet Add()
 		{
@@ -347,7 +343,7 @@ namespace Microsoft.Office.Interop.Excel
 
 namespace Microsoft.Vbe.Interop
 {
-	public enum vbext_ComponentType { vbext_ct_StdModule, vbext_ct_ClassModule }
+	public enum vbext_ComponentType { vbext_ct_StdModule }
 
 	public class VBProject
 	{
