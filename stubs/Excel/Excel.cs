@@ -36,7 +36,6 @@ namespace Microsoft.Office.Interop.Excel
 		public XlWindowState WindowState { get; set; }
 		public bool DisplayFullScreen { get; set; }
 		public Workbook ActiveWorkbook { get; internal set; }
-		public object ActiveSheet => ActiveWorkbook?.ActiveSheet;
 		public Range ActiveCell => ActiveWorkbook == null ? null : ((Worksheet)ActiveWorkbook.ActiveSheet).ActiveCell;
 
 		public bool Visible
@@ -80,7 +79,7 @@ namespace Microsoft.Office.Interop.Excel
 
 		public Workbook Add()
 		{
-			Workbook workbook = new Workbook(app, app.NextWorkbookName());
+			Workbook workbook = new Workbook(app.NextWorkbookName());
 			list.Add(workbook);
 			app.ActiveWorkbook = workbook;
 			return workbook;
@@ -92,7 +91,7 @@ namespace Microsoft.Office.Interop.Excel
 
 	public class Workbook
 	{
-		internal Workbook(Application app, string name)
+		internal Workbook(string name)
 		{
 			Name = name;
 			Worksheets = new Sheets(this);
