@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Globalization;
 using System.Windows.Forms;
 
 namespace WindowsFormsWDSClient
