@@ -927,13 +927,13 @@ namespace WindowsFormsWDSClient
 
 		/// <summary>
 		/// Reload used by refresh. Unlike the event handler, it returns early for an empty source
-		/// name.
+		/// name, or when no source is listed.
 		/// </summary>
 		private void comboBox_Source_SelectedIndexChanged()
 		{
 			search_input.Text = "";
 			statusPanel.Text = "";
-			string text = ((ComboboxItem)comboBox_Source.SelectedItem).Text;
+			string text = (comboBox_Source.SelectedItem == null) ? "" : ((ComboboxItem)comboBox_Source.SelectedItem).Text;
 			if (text.Length == 0)
 			{
 				return;
@@ -1580,6 +1580,8 @@ namespace WindowsFormsWDSClient
 				app.ScreenUpdating = false;
 				if (!checkWorkbook(app, wrkBook))
 				{
+					// The instance started above is hidden and left to nobody, so it is ended.
+					app.Quit();
 					return;
 				}
 				worksheet = (Excel.Worksheet)wrkBook.ActiveSheet;
@@ -1777,6 +1779,13 @@ namespace WindowsFormsWDSClient
 				wrkBook = (p_exportType.Equals("Write to new workbook") || app.ActiveWorkbook == null) ? app.Workbooks.Add() : app.ActiveWorkbook;
 				if (!checkWorkbook(app, wrkBook))
 				{
+					// A running Excel gets its screen updating back; one started above, hidden and
+					// not under the user's control, is ended.
+					app.ScreenUpdating = true;
+					if (!app.UserControl)
+					{
+						app.Quit();
+					}
 					return;
 				}
 				worksheet = p_exportType.Equals("Write to new sheet") ? (Excel.Worksheet)wrkBook.Worksheets.Add() : (Excel.Worksheet)wrkBook.ActiveSheet;

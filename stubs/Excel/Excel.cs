@@ -3,7 +3,9 @@
 // and the VBA modules of Microsoft.Vbe.Interop) and, when the program sets Visible or
 // UserControl to true, writes every workbook it holds as text into the folder named by the
 // environment variable EXCEL_STANDIN_DIR (else the working folder): per sheet the used cells
-// as tab-separated rows from A1, then the buttons and the modules.
+// as tab-separated rows from A1, then the buttons and the modules. An instance counts as running
+// until Quit. EXCEL_STANDIN_ACCESSVBOM set to 0 stands for Excel's trust in the VBA project
+// object model switched off: reading a workbook's VBProject then throws.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -25,9 +27,12 @@ namespace Microsoft.Office.Interop.Excel
 		private bool visible;
 		private bool userControl;
 
+		internal static readonly List<Application> Running = new List<Application>();
+
 		public Application()
 		{
 			Workbooks = new Workbooks(this);
+			Running.Add(this);
 		}
 
 		public Workbooks Workbooks { get; }
@@ -49,6 +54,8 @@ namespace Microsoft.Office.Interop.Excel
 			get { return userControl; }
 			set { userControl = value; if (value) Save(); }
 		}
+
+		public void Quit() { Running.Remove(this); }
 
 		internal string NextWorkbookName() => "Book" + (++s_workbookCount);
 
@@ -101,7 +108,11 @@ namespace Microsoft.Office.Interop.Excel
 		public string Name { get; }
 		public Sheets Worksheets { get; }
 		public object ActiveSheet { get; internal set; }
-		public VBProject VBProject { get; } = new VBProject();
+		private readonly VBProject vbProject = new VBProject();
+
+		public VBProject VBProject => Environment.GetEnvironmentVariable("EXCEL_STANDIN_ACCESSVBOM") == "0"
+			? throw new System.Runtime.InteropServices.COMException("Programmatic access to Visual Basic Project is not trusted")
+			: vbProject;
 
 		internal string ToText()
 		{
@@ -110,7 +121,7 @@ namespace Microsoft.Office.Interop.Excel
 			{
 				sheet.AppendText(text);
 			}
-			foreach (VBComponent component in VBProject.VBComponents)
+			foreach (VBComponent component in vbProject.VBComponents)
 			{
 				text.Append("Module ").Append(component.Name).Append(":\n").Append(component.CodeModule.Code).Append('\n');
 			}

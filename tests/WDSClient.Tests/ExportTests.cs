@@ -92,6 +92,31 @@ namespace WDSClient.Tests
 		}
 
 		[Fact]
+		public void AnExportThatExcelDeniesTheVbaProjectQuitsTheExcelItStarted()
+		{
+			Environment.SetEnvironmentVariable("EXCEL_STANDIN_ACCESSVBOM", "0");
+			try
+			{
+				using (FormDriver driver = new FormDriver())
+				{
+					driver.ListNationalAccounts();
+					driver.Check(0, 1);
+					foreach (string handler in new[] { "data_contextMenuStrip_writeToExcel_ItemClicked", "pivot_contextMenuStrip_writeToExcel_ItemClicked" })
+					{
+						int running = Microsoft.Office.Interop.Excel.Application.Running.Count;
+						Assert.Equal(new[] { ": Excel-Macros have been disabled. Please enable and export again." },
+							FormDriver.AnswerDialogs(() => driver.ChooseMenuItem(handler, "Write to new workbook")));
+						Assert.Equal(running, Microsoft.Office.Interop.Excel.Application.Running.Count);
+					}
+				}
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("EXCEL_STANDIN_ACCESSVBOM", null);
+			}
+		}
+
+		[Fact]
 		public void AnExportOfAnEmptyGridSaysNoDataSelected()
 		{
 			using (FormDriver driver = new FormDriver())

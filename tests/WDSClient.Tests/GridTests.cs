@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using Microsoft.Win32;
 using WindowsFormsWDSClient;
 using Xunit;
 
@@ -103,6 +104,36 @@ namespace WDSClient.Tests
 				Assert.Equal(new[] { "Economy", "Labour market" }, driver.Catalogue.Nodes.Cast<TreeNode>().Select(n => n.Text));
 				Assert.Empty(driver.Catalogue.Nodes[0].Nodes);
 				Assert.Equal("Application connected to wds.", driver.Status);
+			}
+		}
+
+		[Fact]
+		public void RefreshWithoutAPostgreSqlDsnLeavesTheCatalogueEmpty()
+		{
+			using (RegistryKey sources = Registry.CurrentUser.OpenSubKey("Software\\ODBC\\ODBC.INI\\ODBC Data Sources", true))
+			{
+				string[] names = sources.GetValueNames();
+				object[] drivers = names.Select(name => sources.GetValue(name)).ToArray();
+				try
+				{
+					foreach (string name in names)
+					{
+						sources.DeleteValue(name);
+					}
+					using (FormDriver driver = new FormDriver())
+					{
+						Assert.Empty(driver.Get<ComboBox>("comboBox_Source").Items);
+						driver.Click("CRefresh_Btn_Click");
+						Assert.Empty(driver.Catalogue.Nodes);
+					}
+				}
+				finally
+				{
+					for (int i = 0; i < names.Length; i++)
+					{
+						sources.SetValue(names[i], drivers[i]);
+					}
+				}
 			}
 		}
 
