@@ -24,7 +24,16 @@ namespace WindowsFormsWDSClient
             }
             OdbcCommand DbCommand_timeout = DbConnection.CreateCommand();
             DbCommand_timeout.CommandText = "set statement_timeout=299000;";
-            DbCommand_timeout.ExecuteReader();
+            try
+            {
+                DbCommand_timeout.ExecuteReader().Close();
+            }
+            catch
+            {
+                DbConnection.Close();
+                throw;
+            }
+            DbCommand_timeout.Dispose();
 
             return DbConnection;
         }
@@ -56,6 +65,8 @@ namespace WindowsFormsWDSClient
                 string msg = e1.Message;
                 msg = "topics returned error:\n\n" + msg;
                 MessageBox.Show(msg, "WDS Excel Client Info.", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                DbCommand.Dispose();
+                DbConnection.Close();
                 return new List<TreeNode>();
             }
 
@@ -151,6 +162,8 @@ namespace WindowsFormsWDSClient
                 string msg = e1.Message;
                 msg = "nextlevel returned error:\n\n" + msg;
                 MessageBox.Show(msg, "WDS Excel Client Info.", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                DbCommand.Dispose();
+                DbConnection.Close();
                 return treeNodes;
             }
 
@@ -263,6 +276,8 @@ namespace WindowsFormsWDSClient
                 string msg = e1.Message;
                 msg = "selection returned error:\n\n" + msg;
                 MessageBox.Show(msg, "WDS Excel Client Info.", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                DbCommand.Dispose();
+                DbConnection.Close();
                 return ListWithTreeNodes;
             }
 
@@ -375,6 +390,8 @@ namespace WindowsFormsWDSClient
                 string msg = e1.Message;
                 msg = "listseries returned error:\n\n" + msg;
                 MessageBox.Show(msg, "WDS Excel Client Info.", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                DbCommand.Dispose();
+                DbConnection.Close();
                 return new List<List<string>>();
             }
 
@@ -404,6 +421,8 @@ namespace WindowsFormsWDSClient
                         string msg = e1.Message;
                         msg = "listseries returned error:\n\n" + msg;
                         MessageBox.Show(msg, "WDS Excel Client Info.", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                        DbCommand.Dispose();
+                        DbConnection.Close();
                         return new List<List<string>>();
                     }
                 }
@@ -493,6 +512,8 @@ namespace WindowsFormsWDSClient
                 string msg = e1.Message;
                 msg = "timeseriesdata returned error:\n\n" + msg;
                 MessageBox.Show(msg, "WDS Excel Client Info.", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                DbCommand.Dispose();
+                DbConnection.Close();
                 return new List<List<string>>();
             }
 
@@ -659,6 +680,8 @@ namespace WindowsFormsWDSClient
                     string msg = e1.Message;
                     msg = "timeseriesmetadata returned error:\n\n" + msg;
                     MessageBox.Show(msg, "WDS Excel Client Info.", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    DbCommand.Dispose();
+                    DbConnection.Close();
                     return new List<List<string>>();
                 }
 
@@ -761,6 +784,8 @@ namespace WindowsFormsWDSClient
                 string msg = e1.Message;
                 msg = "timeseriesdata_full returned error:\n\n" + msg;
                 MessageBox.Show(msg, "WDS Excel Client Info.", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                DbCommand.Dispose();
+                DbConnection.Close();
                 return new List<object>();
             }
 
