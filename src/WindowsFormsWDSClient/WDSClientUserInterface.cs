@@ -240,13 +240,17 @@ namespace WindowsFormsWDSClient
 		{
 			progressBar.Refresh();
 			Application.DoEvents();
+			Graphics graphics = progressBar.CreateGraphics();
+			Font font = new Font("Arial", 8.25f, FontStyle.Regular);
 			if (progressBar.Value == 100)
 			{
 				Rectangle rectangle = new Rectangle(0, 0, progressBar.Width, progressBar.Height);
-				progressBar.CreateGraphics().FillRectangle(Brushes.Green, rectangle);
+				graphics.FillRectangle(Brushes.Green, rectangle);
 			}
 			int num = (int)((double)progressBar.Value / (double)progressBar.Maximum * 100.0);
-			progressBar.CreateGraphics().DrawString(num.ToString() + "%", new Font("Arial", 8.25f, FontStyle.Regular), Brushes.Black, new PointF(progressBar.Width / 2 - 10, progressBar.Height / 2 - 7));
+			graphics.DrawString(num.ToString() + "%", font, Brushes.Black, new PointF(progressBar.Width / 2 - 10, progressBar.Height / 2 - 7));
+			font.Dispose();
+			graphics.Dispose();
 		}
 
 		protected override void Dispose(bool disposing)
@@ -703,6 +707,8 @@ namespace WindowsFormsWDSClient
 			// 3,600,000 ms is one hour; AutoReset keeps the date panel refreshing.
 			aTimer = new System.Timers.Timer(3600000.0);
 			aTimer.Elapsed += OnTimedEvent;
+			// Elapsed is raised on the form's thread, where the status bar may be changed.
+			aTimer.SynchronizingObject = this;
 			aTimer.AutoReset = true;
 			aTimer.Enabled = true;
 		}
@@ -2809,7 +2815,17 @@ namespace WindowsFormsWDSClient
 			// PostgreSQL stops a statement after 299,000 ms, just under five minutes, on this
 			// connection.
 			odbcCommand.CommandText = "set statement_timeout=299000;";
-			OdbcDataReader odbcDataReader = odbcCommand.ExecuteReader();
+			OdbcDataReader odbcDataReader;
+			try
+			{
+				odbcCommand.ExecuteReader().Close();
+			}
+			catch
+			{
+				odbcConnection.Close();
+				throw;
+			}
+			odbcCommand.Dispose();
 			odbcCommand = odbcConnection.CreateCommand();
 			// Connection and command are kept in fields so the stop button can cancel them from
 			// the UI thread.
@@ -3772,8 +3788,8 @@ namespace WindowsFormsWDSClient
 		private void data_contextMenuStrip_writeToExcel_ItemClicked(object sender, ToolStripItemClickedEventArgs e)
 		{
 			string p_exportType_str = e.ClickedItem.Text;
-			// list2 is the same object as s_dispList_excel[0]. Stripping prefixes from the header
-			// here also changes the stored table.
+			// list2 is a copy of each row of s_dispList_excel, so stripping prefixes from the
+			// header leaves the stored table as it is for later exports.
 			data_contextMenuStrip_writeToExcel.Close();
 			List<List<string>> list = new List<List<string>>();
 			List<string> list2 = new List<string>();
@@ -3782,7 +3798,7 @@ namespace WindowsFormsWDSClient
 			for (int i = 0; i < count; i++)
 			{
 				list2 = new List<string>();
-				list2 = s_dispList_excel[i];
+				list2 = new List<string>(s_dispList_excel[i]);
 				if (i == 0 && list2.Count > 1)
 				{
 					List<string> list3 = new List<string>();
@@ -4070,6 +4086,8 @@ namespace WindowsFormsWDSClient
 			{
 				base.Menu.MenuItems[0].MenuItems[i].Checked = false;
 			}
+			// The third item, Use Predefined Macro, shows the mode, which a font change keeps.
+			base.Menu.MenuItems[0].MenuItems[2].Checked = s_predefinedmacro == 1;
 			if (menuItem.Text.StartsWith("&Bigger"))
 			{
 				float num = search_input.Font.Size;
@@ -4090,21 +4108,22 @@ namespace WindowsFormsWDSClient
 			}
 			if (menuItem.Text.StartsWith("&Smaller"))
 			{
-				// Bigger sizes keep the font's unit; smaller sizes are computed and set in points.
+				// Bigger sizes keep the font's unit; smaller sizes are computed and set in points, down
+				// to 1 point, as a font needs a size above 0.
 				float num2 = search_input.Font.SizeInPoints;
-				num2 -= 2f;
+				num2 = Math.Max(num2 - 2f, 1f);
 				search_input.Font = new Font(search_input.Font.Name, num2, search_input.Font.Style);
 				num2 = treeView_catalog.Font.SizeInPoints;
-				num2 -= 2f;
+				num2 = Math.Max(num2 - 2f, 1f);
 				treeView_catalog.Font = new Font(treeView_catalog.Font.Name, num2, treeView_catalog.Font.Style);
 				num2 = listView_label.Font.SizeInPoints;
-				num2 -= 2f;
+				num2 = Math.Max(num2 - 2f, 1f);
 				listView_label.Font = new Font(listView_label.Font.Name, num2, listView_label.Font.Style);
 				num2 = dataGridView1.Font.SizeInPoints;
-				num2 -= 2f;
+				num2 = Math.Max(num2 - 2f, 1f);
 				dataGridView1.Font = new Font(dataGridView1.Font.Name, num2, dataGridView1.Font.Style);
 				num2 = treeView_selection.Font.SizeInPoints;
-				num2 -= 2f;
+				num2 = Math.Max(num2 - 2f, 1f);
 				treeView_selection.Font = new Font(treeView_selection.Font.Name, num2, treeView_selection.Font.Style);
 			}
 			// The font change is followed by a full refresh, which clears all selections and
@@ -4225,8 +4244,11 @@ namespace WindowsFormsWDSClient
 
 		private static void headerDraw(object sender, DrawListViewColumnHeaderEventArgs e, Color backColor, Color foreColor)
 		{
-			e.Graphics.FillRectangle(new SolidBrush(backColor), e.Bounds);
-			e.Graphics.DrawString(e.Header.Text, e.Font, new SolidBrush(foreColor), e.Bounds);
+			using (SolidBrush backBrush = new SolidBrush(backColor), foreBrush = new SolidBrush(foreColor))
+			{
+				e.Graphics.FillRectangle(backBrush, e.Bounds);
+				e.Graphics.DrawString(e.Header.Text, e.Font, foreBrush, e.Bounds);
+			}
 		}
 
 		private static void bodyDraw(object sender, DrawListViewItemEventArgs e)
